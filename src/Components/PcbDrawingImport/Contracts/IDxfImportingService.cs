@@ -1,0 +1,9 @@
+using System.ComponentModel.Composition;
+
+namespace Melnotro.Designer.PcbDrawing.Contracts
+{
+	public interface IDxfImportingService
+	{
+		void ImportFromFile(string dxfFileName, DrawingDocument document, bool silent);
+	}
+}

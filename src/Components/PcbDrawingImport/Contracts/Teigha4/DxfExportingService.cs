@@ -1,0 +1,33 @@
+using Melnotro.Designer.PcbDrawing.Importers.Implementation.Teigha4;
+using System;
+using System.ComponentModel.Composition;
+using Teigha.DatabaseServices;
+using Teigha.Runtime;
+
+namespace Melnotro.Designer.PcbDrawing.Contracts.Teigha4
+{
+    public partial class DxfExportingService : IDisposable
+    {
+        private DxfDrawingContextWrapper export;
+
+        public DxfDrawingContextWrapper GetExportContext(IComponentCompositionService componentCompositionService, MeasurementSystem units)
+        {
+            runtimeServices = new Services();
+            database = new Database();
+            export = new DxfDrawingContextWrapper(database, componentCompositionService, units);
+            return export;
+        }
+
+        public void SaveToFile(string filename)
+        {
+            database.DxfOut(filename, 16, false);
+        }
+
+        public void Dispose()
+        {
+            export.Dispose();
+            database.Dispose();
+            runtimeServices.Dispose();
+        }
+    }
+}

@@ -38,6 +38,11 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation
 	    }
 
 		private TransformGroup transform = new TransformGroup();
+		private readonly Dictionary<Contracts.FontStyle, ObjectId> fonts;
+		private readonly Database dataBase;
+		private readonly Transaction tran;
+		private readonly BlockTableRecord blockRecord;
+		private readonly TextStyleTable textStyle;
 
         [Import]
 	    private ITextCachingService textCachingService;

@@ -18,6 +18,7 @@ namespace Melnotro.Designer.PcbDrawing.Contracts
 		[Import] private IComponentCompositionService componentCompositionService;
 		[Import] private IUiService uiService;
 		[Import] private IMeasurementUnitsService measurementUnitsService;
+		private readonly Services runtimeServices;
 
 		public DxfImportingService()
 		{

@@ -50,6 +50,11 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Teigha4
 		private const double Epsilon = 0.00001;
 
 		private TransformGroup transform;
+		private readonly Dictionary<FontStyle, ObjectId> fonts;
+		private readonly Database dataBase;
+		private readonly Transaction tran;
+		private readonly BlockTableRecord blockRecord;
+		private readonly TextStyleTable textStyle;
 
 		[Import]
 		private ITextCachingService textCachingService;

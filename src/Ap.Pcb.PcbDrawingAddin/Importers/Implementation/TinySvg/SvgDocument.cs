@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using Melnotro.Designer.PcbDrawing.Contracts;
 using Melnotro.Designer.PcbDrawing.Importers.Implementation.Svg;
@@ -48,7 +49,7 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.TinySvg
 
         public void WriteTo(System.Xml.XmlWriter xmlWriter)
         {
-            using (var writer = new SvgWriter(xmlWriter, autoCloseElements: false))
+            using (var writer = new SvgWriter(xmlWriter, disposeWriterOnSelfDisposing: false))
             {
                 WriteTo(writer);
             }
@@ -70,7 +71,7 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.TinySvg
 
         private void WriteDocumentStyles(SvgWriter writer)
         {
-            if (fillStyles.Count <= 0)
+            if (fillStyles.Count <= 0 && !Fonts.Any(writer.RequiresDefinition))
             {
                 return;
             }

@@ -9,6 +9,8 @@ namespace Melnotro.Designer.PcbDrawing.Contracts.Teigha4
     public partial class DxfExportingService : IDisposable
     {
         private DxfDrawingContextWrapper export;
+        private Services runtimeServices;
+        private Database database;
 
         public DxfDrawingContextWrapper GetExportContext(IComponentCompositionService componentCompositionService, MeasurementSystem units)
         {

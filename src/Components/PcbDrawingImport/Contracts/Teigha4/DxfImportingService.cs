@@ -19,6 +19,7 @@ namespace Melnotro.Designer.PcbDrawing.Contracts.Teigha4
 		[Import] private IComponentCompositionService componentCompositionService;
 		[Import] private IUiService uiService;
 		[Import] private IMeasurementUnitsService measurementUnitsService;
+		private readonly Services runtimeServices;
 
 		public DxfImportingService()
 		{

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Media;
 using Contracts = Melnotro.Designer.PcbDrawing.Contracts;
+using Melnotro.Designer.PcbDrawing.Contracts;
 
 
 namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Svg

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using Contracts = Melnotro.Designer.PcbDrawing.Contracts;
+using Melnotro.Designer.PcbDrawing.Contracts;
 using Melnotro.Designer.PcbDrawing.Importers.Implementation.TinySvg;
 
 namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Svg

@@ -121,7 +121,7 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Svg
 			DrawPath(path, lineStyle, fillStyle);
 		}
 
-		private Point PolarToCartesian(Point center, double radius, double angle)
+		internal static Point PolarToCartesian(Point center, double radius, double angle)
 		{
 			double angleInRadians = (angle - 90) * Math.PI / 180.0;
 

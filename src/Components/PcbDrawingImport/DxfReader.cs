@@ -99,7 +99,9 @@ namespace Melnotro.Designer.PcbDrawing
 					return new EllipseItem(document, ToPoint(ellipse.Center), radius, lineStyle);
 
 				case DBText text:
-					var font = new FontStyle { FamilyName = importSettings.FontFamily, Size = text.Height * scale };
+					// The export writes a text's height as its size × GetFactor, so divide that back out.
+					var font = new FontStyle { FamilyName = importSettings.FontFamily };
+					font.Size = text.Height * scale / Importers.Implementation.DxfDrawingContextWrapper.GetFactor(font);
 					return new TextItem(document, text.TextString, ToPoint(text.Position), font, color, -text.Rotation * 180 / Math.PI);
 
 				default:

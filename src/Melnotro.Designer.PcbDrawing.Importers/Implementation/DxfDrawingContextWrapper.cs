@@ -287,7 +287,7 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation
 			return fonts[font];
 		}
 
-		private double GetFactor(Contracts.FontStyle font)
+		internal static double GetFactor(Contracts.FontStyle font)
 		{
 			Typeface typeface = new Typeface(font.FamilyName);
 			GlyphTypeface glyphTypeface;

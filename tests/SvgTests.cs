@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using Melnotro.Designer.PcbDrawing.Importers.Implementation.Svg;
+using Melnotro.Designer.PcbDrawing.Importers.Implementation.Svg.Optimizing;
 using Melnotro.Designer.PcbDrawing.Importers.Implementation.TinySvg;
 using Xunit;
 
@@ -72,6 +74,26 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Tests
 
 			Assert.Equal("Txt", face.Name);
 			Assert.Null(face.Base64Body);
+		}
+	}
+
+	public class MergeGroupsTests
+	{
+		[Fact]
+		public void AdjacentGroupsMergeOnlyWithTheSameClipPathAndLayer()
+		{
+			var root = new SvgGroup(null);
+			var clipped = new SvgGroup(null) { ClipPath = new SvgClipPath(null, "clip1") };
+			var onLayer = new SvgGroup(null) { LayerIndex = "1" };
+			var sameLayer = new SvgGroup(null) { LayerIndex = "1" };
+			sameLayer.Children.Add(new SvgGroup(null));
+			root.Children.AddRange(new[] { new SvgGroup(null), clipped, onLayer, sameLayer });
+
+			MergeGroupsOptimization.Perform(root);
+
+			Assert.Equal(new[] { 0, 0, 1 }, root.Children.Select(group => ((SvgGroup)group).Children.Count));
+			Assert.Same(clipped, root.Children[1]);
+			Assert.Same(onLayer, root.Children[2]);
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace Melnotro.Designer.PcbDrawing
 	/// <summary>
 	/// Reads a DXF file and translates its model-space entities into drawing items, in points.
 	/// </summary>
-	public class DxfReader
+	public class DxfReader : IDisposable
 	{
 		[Import]
 		private IUiService uiService;
@@ -23,6 +23,7 @@ namespace Melnotro.Designer.PcbDrawing
 
 		public bool ReadDocument(string fileName)
 		{
+			database?.Dispose();
 			database = new Database();
 			try
 			{
@@ -58,6 +59,11 @@ namespace Melnotro.Designer.PcbDrawing
 				}
 			}
 			return items;
+		}
+
+		public void Dispose()
+		{
+			database?.Dispose();
 		}
 
 		/// <summary>

@@ -76,7 +76,7 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation
 
 			var geometry = new BitmapStreamGeometryWrapper(drawingContext);
 			geometry.BeginFigure(SvgDrawingContextWrapper.PolarToCartesian(center, radius, startAngle), true, false);
-			geometry.ArcTo(SvgDrawingContextWrapper.PolarToCartesian(center, radius, startAngle + sweepAngle), radius, sweepAngle <= 180, SweepDirection.Counterclockwise, true);
+			geometry.ArcTo(SvgDrawingContextWrapper.PolarToCartesian(center, radius, startAngle + sweepAngle), radius, System.Math.Abs(sweepAngle) > 180, sweepAngle > 0 ? SweepDirection.Clockwise : SweepDirection.Counterclockwise, true);
 			geometry.Draw(lineStyle, fillStyle);
 		}
 
@@ -143,14 +143,16 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation
 				{
 					TextAlignment = alignment
 				};
+				var decorations = new TextDecorationCollection();
 				if (font.Decorations.HasFlag(FontDecorationFlags.Strikethrough))
 				{
-					lineText.SetTextDecorations(TextDecorations.Strikethrough);
+					decorations.Add(TextDecorations.Strikethrough);
 				}
-				else if (font.Decorations.HasFlag(FontDecorationFlags.Underline))
+				if (font.Decorations.HasFlag(FontDecorationFlags.Underline))
 				{
-					lineText.SetTextDecorations(TextDecorations.Underline);
+					decorations.Add(TextDecorations.Underline);
 				}
+				lineText.SetTextDecorations(decorations);
 
 				double baseline = fromBottom ? firstBaseline - offset - line.Size.Height : firstBaseline + offset;
 				drawingContext.DrawText(lineText, new Point(alignedX, baseline - lineText.Baseline));

@@ -146,8 +146,9 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation
 				return;
 			Point3d center = TransformPoint(new Point((rect.Left + rect.Right) / 2, (rect.Top + rect.Bottom) / 2));
 			double radius = TransformSize(rect.Width / 2);
-			double start = TransformAngle(startAngle);
-			double end = TransformAngle(startAngle + sweepAngle);
+			// A DXF arc runs counterclockwise from its start, so a positive sweep starts at its far end.
+			double start = TransformAngle(Math.Max(startAngle, startAngle + sweepAngle));
+			double end = TransformAngle(Math.Min(startAngle, startAngle + sweepAngle));
 			var arc = new Arc(center, radius, start, end)
 			{
 				Center = center,
@@ -201,7 +202,7 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation
 		{
 			if (lineStyle == null && fillStyle == null)
 				return;
-			if (radius.Width == 0 && radius.Width == 0)
+			if (radius.Width == 0 || radius.Height == 0)
 			{
 				DrawRectangle(rect, lineStyle, fillStyle);
 			}

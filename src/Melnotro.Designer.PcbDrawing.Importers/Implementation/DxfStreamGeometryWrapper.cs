@@ -121,7 +121,9 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation
 			var angle = Math.Atan2(p2.Y - p1.Y, p2.X - p1.X);
 			var direction = isLargeArc ? -1 : 1;
 			angle += Math.PI / 2 * direction;
-			var delta = Math.Sqrt((radius * radius) - midPointDelta.LengthSquared);
+			// A radius too small for the chord grows to half of it, as in SVG and WPF.
+			radius = Math.Max(radius, midPointDelta.Length);
+			var delta = Math.Sqrt(Math.Max(0, (radius * radius) - midPointDelta.LengthSquared));
 			var center = new Point(p1.X + (delta * Math.Cos(angle)), p1.Y + (delta * Math.Sin(angle))) + midPointDelta;
 
 			var angle1 = Math.Atan2(p1.Y - center.Y, p1.X - center.X);

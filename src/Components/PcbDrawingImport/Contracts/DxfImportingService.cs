@@ -32,7 +32,7 @@ namespace Melnotro.Designer.PcbDrawing.Contracts
 
 		public void ImportFromFile(string dxfFileName, DrawingDocument document, bool silent)
 		{
-			var reader = new DxfReader();
+			using var reader = new DxfReader();
 			componentCompositionService.SatisfyImportsOnce(reader);
 
 			if (!File.Exists(dxfFileName))
@@ -125,7 +125,7 @@ namespace Melnotro.Designer.PcbDrawing.Contracts
 		{
 			try
 			{
-				using (FileStream stream = new FileStream(fileName, System.IO.FileMode.Open))
+				using (FileStream stream = new FileStream(fileName, System.IO.FileMode.Open, FileAccess.Read))
 				{
 				}
 

@@ -166,7 +166,8 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Teigha4
 			}
 
 			var center = TransformPoint(new Point((rect.Left + rect.Right) / 2, (rect.Top + rect.Bottom) / 2));
-			var arc = new Arc(center, TransformSize(rect.Width / 2), TransformAngle(startAngle), TransformAngle(startAngle + sweepAngle));
+			// A DXF arc runs counterclockwise from its start, so a positive sweep starts at its far end.
+			var arc = new Arc(center, TransformSize(rect.Width / 2), TransformAngle(Math.Max(startAngle, startAngle + sweepAngle)), TransformAngle(Math.Min(startAngle, startAngle + sweepAngle)));
 			arc.Center = center;
 			arc.Thickness = TransformSize(lineStyle?.Thickness ?? 1);
 			var color = lineStyle?.Color ?? fillStyle.Color;
@@ -219,7 +220,7 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Teigha4
 			}
 
 			if (radius.Width == 0
-				&& radius.Width == 0)
+				|| radius.Height == 0)
 			{
 				DrawRectangle(rect, lineStyle, fillStyle);
 				return;

@@ -87,7 +87,9 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Teigha4
             double alpha = Math.Atan2(end.Y - begin.Y, end.X - begin.X);
             var sign = isLargeArc ? -1 : 1;
             alpha += 0.5 * Math.PI * sign;
-            double b = Math.Sqrt(radius * radius - H.LengthSquared);
+            // A radius too small for the chord grows to half of it, as in SVG and WPF.
+            radius = Math.Max(radius, H.Length);
+            double b = Math.Sqrt(Math.Max(0, radius * radius - H.LengthSquared));
             var center = new Point(
                 begin.X + b * Math.Cos(alpha),
                 begin.Y + b * Math.Sin(alpha)) + H;

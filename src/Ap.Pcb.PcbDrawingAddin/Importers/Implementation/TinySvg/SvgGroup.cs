@@ -23,6 +23,8 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.TinySvg
         {
             return n1.Id == n2.Id &&
                    n1.Mask == n2.Mask &&
+                   n1.ClipPath == n2.ClipPath &&
+                   n1.LayerIndex == n2.LayerIndex &&
                    n1.TransformsFormatted == n2.TransformsFormatted;
         }
     }

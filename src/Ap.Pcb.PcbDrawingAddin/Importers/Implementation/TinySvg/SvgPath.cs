@@ -29,6 +29,7 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.TinySvg
                    path1.LayerIndex == path2.LayerIndex &&
                    path1.TransformsFormatted == path2.TransformsFormatted &&
                    path1.Mask == path2.Mask &&
+                   path1.ClipPath == path2.ClipPath &&
                    path1.FillStyle == path2.FillStyle &&
                    path1.LineStyle == path2.LineStyle &&
                    path1.LineCapStyle == path2.LineCapStyle;

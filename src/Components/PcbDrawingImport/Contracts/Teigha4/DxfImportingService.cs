@@ -33,7 +33,7 @@ namespace Melnotro.Designer.PcbDrawing.Contracts.Teigha4
 
 		public void ImportFromFile(string dxfFileName, DrawingDocument document, bool silent)
 		{
-			var reader = new Melnotro.Designer.PcbDrawing.Teigha4.DxfReader();
+			using var reader = new Melnotro.Designer.PcbDrawing.Teigha4.DxfReader();
 			componentCompositionService.SatisfyImportsOnce(reader);
 
 			if (!File.Exists(dxfFileName))
@@ -126,7 +126,7 @@ namespace Melnotro.Designer.PcbDrawing.Contracts.Teigha4
 		{
 			try
 			{
-				using (FileStream stream = new FileStream(fileName, System.IO.FileMode.Open))
+				using (FileStream stream = new FileStream(fileName, System.IO.FileMode.Open, FileAccess.Read))
 				{
 				}
 

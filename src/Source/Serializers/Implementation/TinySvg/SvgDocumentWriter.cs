@@ -91,7 +91,7 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.TinySvg
         {
             var ellipse = new SvgEllipse(document, center, size)
             {
-                LineStyle = lineStyle,
+                LineStyle = GetLine(lineStyle),
                 FillStyle = GetFill(fillStyle),
                 LayerIndex = layerIndex,
             };

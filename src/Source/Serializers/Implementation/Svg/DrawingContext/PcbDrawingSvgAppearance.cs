@@ -49,6 +49,9 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Svg
                     writer.WriteFillPatternPath("M -1,1 1,3", fillStyle);
                     writer.WriteFillPatternPath("M 1,-1 3,1", fillStyle);
                     writer.WriteFillPatternPath("M 0,0 2,2", fillStyle);
+                    writer.WriteFillPatternPath("M -1,1 1,-1", fillStyle);
+                    writer.WriteFillPatternPath("M 1,3 3,1", fillStyle);
+                    writer.WriteFillPatternPath("M 0,2 2,0", fillStyle);
                     break;
                 case FillPattern.Cross:
                     writer.WriteFillPatternPath("M 0,2 2,0", fillStyle);

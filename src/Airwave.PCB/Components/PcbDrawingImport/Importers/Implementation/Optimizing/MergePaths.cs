@@ -34,10 +34,9 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Svg.Optimizing
 						container.Children.RemoveAt(i);
 						continue;
 					}
-
-					previousPath = path;
 				}
 
+				previousPath = path;
 				i++;
 			}
 		}

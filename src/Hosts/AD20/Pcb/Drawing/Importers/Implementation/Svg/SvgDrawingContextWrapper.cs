@@ -112,11 +112,11 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Svg
 			Point start = PolarToCartesian(center, radius, s);
 			Point end = PolarToCartesian(center, radius, e);
 
-			bool isLargeArc = e - s <= 180;
+			bool isLargeArc = Math.Abs(e - s) > 180;
 
 			var path = new SvgPathGeometry();
 			path.MoveTo(start);
-			path.ArcTo(end, radius, isLargeArc, SweepDirection.Counterclockwise);
+			path.ArcTo(end, radius, isLargeArc, e > s ? SweepDirection.Clockwise : SweepDirection.Counterclockwise);
 
 			DrawPath(path, lineStyle, fillStyle);
 		}
@@ -148,7 +148,14 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Svg
 			}
 			else
 			{
-				SvgWriter.WriteLine(p1, p2, lineStyle, SvgLineCapStyle.Round, GetCurrentLayerIndex());
+				// An SVG line has one cap for both ends; a triangle cap has none in SVG and stays round.
+				SvgLineCapStyle capStyle = startLineCap switch
+				{
+					PenLineCap.Flat => SvgLineCapStyle.Butt,
+					PenLineCap.Square => SvgLineCapStyle.Square,
+					_ => SvgLineCapStyle.Round
+				};
+				SvgWriter.WriteLine(p1, p2, lineStyle, capStyle, GetCurrentLayerIndex());
 			}
 		}
 

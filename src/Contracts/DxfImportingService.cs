@@ -70,13 +70,13 @@ namespace Melnotro.Designer.PcbDrawing.Contracts
 			commandsService.BeginMultiCommandTransaction();
 			try
 			{
-				foreach (var dh in nativeObjects)
+				foreach (var item in nativeObjects)
 				{
 					var command = new AddOrRemoveDocumentItemCommand()
 					{
-						Document = dh.Document,
+						Document = item.Document,
 						Add = true,
-						Item = dh,
+						Item = item,
 						Page = page
 					};
 

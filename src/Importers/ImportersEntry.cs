@@ -26,18 +26,18 @@ namespace Melnotro.Designer.PcbDrawing.Importers
         {
             if (GetUseTeighaNet())
             {
-                using (var exportService = new DxfImportingService())
+                using (var importService = new DxfImportingService())
                 {
-                    componentCompositionService.SatisfyImportsOnce(exportService);
-                    exportService.ImportFromFile(fileName, document, silent);
+                    componentCompositionService.SatisfyImportsOnce(importService);
+                    importService.ImportFromFile(fileName, document, silent);
                 }
             }
             else
             {
-                using (var exportService = new Contracts.Teigha4.DxfImportingService())
+                using (var importService = new Contracts.Teigha4.DxfImportingService())
                 {
-                    componentCompositionService.SatisfyImportsOnce(exportService);
-                    exportService.ImportFromFile(fileName, document, silent);
+                    componentCompositionService.SatisfyImportsOnce(importService);
+                    importService.ImportFromFile(fileName, document, silent);
                 }
             }
         }

@@ -76,7 +76,7 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation
 
 			foreach (DrawingDocumentPage page in renderer.Document.Pages)
 			{
-				string inputFilePath = ExportNaming.GetPageFileName(fileName, page);
+				string pageFileName = ExportNaming.GetPageFileName(fileName, page);
 				var drawingVisual = new DrawingVisual();
 
 				using (DrawingContext drawingContext = drawingVisual.RenderOpen())
@@ -85,8 +85,8 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation
 					PcbDrawingSvgPageAppearance.Draw(wrapper, page, transparentBackground);
 					renderer.RenderToWrapper(wrapper, page);
 				}
-			    SaveToBitmap(drawingVisual, inputFilePath, page.SheetProperties.Size, size);
-				outputFilesList.Add(inputFilePath);
+			    SaveToBitmap(drawingVisual, pageFileName, page.SheetProperties.Size, size);
+				outputFilesList.Add(pageFileName);
 			}
 
 			outputFiles = outputFilesList.ToArray();

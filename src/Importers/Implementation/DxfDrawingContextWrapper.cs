@@ -155,17 +155,17 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation
 				Thickness = TransformSize(lineStyle?.Thickness ?? 1)
 			};
 
-			Color c = lineStyle?.Color ?? fillStyle.Color;
-			arc.Color = Teigha.Colors.Color.FromColor(c.ToDrawingColor());
+			Color color = lineStyle?.Color ?? fillStyle.Color;
+			arc.Color = Teigha.Colors.Color.FromColor(color.ToDrawingColor());
 			AddDBObject(arc);
 		}
 
 		public override void DrawLine(Point p1, Point p2, Contracts.LineStyle lineStyle,
 			PenLineCap startLineCap = PenLineCap.Round, PenLineCap endLineCap = PenLineCap.Round)
 		{
-			Point3d p11 = TransformPoint(p1);
-			Point3d p22 = TransformPoint(p2);
-			var line = new Line(p11, p22)
+			Point3d start = TransformPoint(p1);
+			Point3d end = TransformPoint(p2);
+			var line = new Line(start, end)
 			{
 				Thickness = TransformSize(lineStyle.Thickness)
 			};
@@ -276,15 +276,15 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation
 		{
 			if (fonts.ContainsKey(font))
 				return fonts[font];
-			FontDescriptor descr = new FontDescriptor(font.FamilyName, font.IsBold(), font.IsItalic(), 0, 0);
-			TextStyleTableRecord r = new TextStyleTableRecord
+			FontDescriptor descriptor = new FontDescriptor(font.FamilyName, font.IsBold(), font.IsItalic(), 0, 0);
+			TextStyleTableRecord record = new TextStyleTableRecord
             {
                 Name = GetFontName(font)
             };
-            textStyle.Add(r);
-			r.TextSize = TransformSize(font.Size);
-			r.Font = descr;
-			fonts.Add(font, r.ObjectId);
+            textStyle.Add(record);
+			record.TextSize = TransformSize(font.Size);
+			record.Font = descriptor;
+			fonts.Add(font, record.ObjectId);
 			return fonts[font];
 		}
 

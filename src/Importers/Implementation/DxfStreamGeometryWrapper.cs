@@ -180,24 +180,24 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation
 			for (var i = 0; i < ellipses.Count; i++)
 			{
 				var ellipseInfo = ellipses[i];
-				double majorAxis;
-				double minorAxis;
+				double majorAxisX;
+				double majorAxisY;
 				double ratio;
 
 				if (ellipseInfo.Radius.Width > ellipseInfo.Radius.Height)
 				{
-					majorAxis = wrapper.TransformSize(ellipseInfo.Radius.Width);
-					minorAxis = 0;
+					majorAxisX = wrapper.TransformSize(ellipseInfo.Radius.Width);
+					majorAxisY = 0;
 					ratio = ellipseInfo.Radius.Height / ellipseInfo.Radius.Width;
 				}
 				else
 				{
-					majorAxis = 0;
-					minorAxis = wrapper.TransformSize(ellipseInfo.Radius.Height);
+					majorAxisX = 0;
+					majorAxisY = wrapper.TransformSize(ellipseInfo.Radius.Height);
 					ratio = ellipseInfo.Radius.Width / ellipseInfo.Radius.Height;
 				}
 
-				var majorAxisVector = new Vector3d(majorAxis, minorAxis, 0);
+				var majorAxisVector = new Vector3d(majorAxisX, majorAxisY, 0);
 
 				var entity = new Ellipse(wrapper.TransformPoint(ellipseInfo.Center), zAxis, majorAxisVector, ratio, 0, 2 * Math.PI);
 				entity.Color = color;

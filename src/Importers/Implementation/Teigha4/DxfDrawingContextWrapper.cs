@@ -179,10 +179,10 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Teigha4
 		public override void DrawLine(Point p1, Point p2, LineStyle lineStyle, PenLineCap startLineCap = PenLineCap.Round,
 			PenLineCap endLineCap = PenLineCap.Round)
 		{
-			var l = new Line(TransformPoint(p1), TransformPoint(p2));
-			l.Thickness = TransformSize(lineStyle.Thickness);
-			l.Color = Color.FromColor(WpfColorExtension.ToDrawingColor(lineStyle.Color));
-			AddDBObject(l);
+			var line = new Line(TransformPoint(p1), TransformPoint(p2));
+			line.Thickness = TransformSize(lineStyle.Thickness);
+			line.Color = Color.FromColor(WpfColorExtension.ToDrawingColor(lineStyle.Color));
+			AddDBObject(line);
 		}
 
 		public override void DrawRectangle(Rect rect, LineStyle lineStyle, FillStyle fillStyle)
@@ -274,14 +274,14 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Teigha4
 
 		private void DrawSingleLine(string text, Point location, double size, Color color, ObjectId style)
 		{
-			var t = new DBText();
-			t.Position = TransformPoint(location);
-			t.TextStyleId = style;
-			t.TextString = text;
-			t.Height = size;
-			t.Color = color;
-			t.Rotation = TransformAngle(0);
-			AddDBObject(t);
+			var dbtext = new DBText();
+			dbtext.Position = TransformPoint(location);
+			dbtext.TextStyleId = style;
+			dbtext.TextString = text;
+			dbtext.Height = size;
+			dbtext.Color = color;
+			dbtext.Rotation = TransformAngle(0);
+			AddDBObject(dbtext);
 		}
 
 		private string GetFontName(FontStyle font)
@@ -350,21 +350,21 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Teigha4
 				
 				var lineText = text.Substring(line.TextStartIndex, line.TextLength);
 
-				var location1 = p;
+				var actualLocation = p;
 				if (maxTextWidth != null)
 				{
 					switch (horizontalAlignment)
 					{
 						case HorizontalAlignment.Center:
-							location1 = new Point(p.X + (maxTextWidth.Value - line.Size.Width) / 2.0, p.Y);
+							actualLocation = new Point(p.X + (maxTextWidth.Value - line.Size.Width) / 2.0, p.Y);
 							break;
 						case HorizontalAlignment.Right:
-							location1 = new Point(p.X + (maxTextWidth.Value - line.Size.Width), p.Y);
+							actualLocation = new Point(p.X + (maxTextWidth.Value - line.Size.Width), p.Y);
 							break;
 					}
 				}
 
-				DrawSingleLine(lineText.TrimEnd('\r', '\n'), location1, size, dwgColor, style);
+				DrawSingleLine(lineText.TrimEnd('\r', '\n'), actualLocation, size, dwgColor, style);
 				p.Y += line.Size.Height;
 				height += line.Size.Height;
 			}

@@ -83,16 +83,16 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Teigha4
                 begin = point;
                 end = current;
             }
-            var H = (end - begin) / 2;
+            var midPointDelta = (end - begin) / 2;
             double alpha = Math.Atan2(end.Y - begin.Y, end.X - begin.X);
             var sign = isLargeArc ? -1 : 1;
             alpha += 0.5 * Math.PI * sign;
             // A radius too small for the chord grows to half of it, as in SVG and WPF.
-            radius = Math.Max(radius, H.Length);
-            double b = Math.Sqrt(Math.Max(0, radius * radius - H.LengthSquared));
+            radius = Math.Max(radius, midPointDelta.Length);
+            double delta = Math.Sqrt(Math.Max(0, radius * radius - midPointDelta.LengthSquared));
             var center = new Point(
-                begin.X + b * Math.Cos(alpha),
-                begin.Y + b * Math.Sin(alpha)) + H;
+                begin.X + delta * Math.Cos(alpha),
+                begin.Y + delta * Math.Sin(alpha)) + midPointDelta;
             double angle1 = Math.Atan2(begin.Y - center.Y, begin.X - center.X);
             double angle2 = Math.Atan2(end.Y - center.Y, end.X - center.X);
             arcs.Add(new ArcInfo(center, angle1, angle2, radius, isLargeArc));

@@ -102,7 +102,7 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.TinySvg
         /// <summary>
         /// Writes a line element.
         /// </summary>
-        /// <param name="capStyle">Has not beeb added directly to LineStyle, because line style is being copied between background and foreground contexts. Moving cap style out from line style is easier than amending obsolete drawer with more parameters.</param>
+        /// <param name="capStyle">Has not been added directly to LineStyle, because line style is being copied between background and foreground contexts. Moving cap style out from line style is easier than amending obsolete drawer with more parameters.</param>
         public SvgLine WriteLine(
             System.Windows.Point p1, System.Windows.Point p2,
             LineStyle? lineStyle, SvgLineCapStyle capStyle,
@@ -125,14 +125,14 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.TinySvg
 
         public SvgRectangle WriteRectangle(Rect rect, Size radius, LineStyle? lineStyle, FillStyle? fillStyle, string? layerIndex)
         {
-            var path = new SvgRectangle(document, rect, radius)
+            var rectangle = new SvgRectangle(document, rect, radius)
             {
                 LineStyle = GetLine(lineStyle),
                 FillStyle = GetFill(fillStyle),
                 LayerIndex = layerIndex,
             };
-            AddElement(path);
-            return path;
+            AddElement(rectangle);
+            return rectangle;
         }
 
         public SvgText WriteText(string text,

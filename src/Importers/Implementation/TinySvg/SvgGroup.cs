@@ -19,13 +19,13 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.TinySvg
             writer.CloseElement();
         }
 
-        public static bool HaveSameAttributes(SvgGroup n1, SvgGroup n2)
+        public static bool HaveSameAttributes(SvgGroup group1, SvgGroup group2)
         {
-            return n1.Id == n2.Id &&
-                   n1.Mask == n2.Mask &&
-                   n1.ClipPath == n2.ClipPath &&
-                   n1.LayerIndex == n2.LayerIndex &&
-                   n1.TransformsFormatted == n2.TransformsFormatted;
+            return group1.Id == group2.Id &&
+                   group1.Mask == group2.Mask &&
+                   group1.ClipPath == group2.ClipPath &&
+                   group1.LayerIndex == group2.LayerIndex &&
+                   group1.TransformsFormatted == group2.TransformsFormatted;
         }
     }
 }

@@ -11,8 +11,8 @@ namespace Melnotro.Designer.PcbDrawing
 	/// </summary>
 	public class AskDxfImportSettingsUI : Form
 	{
-		private const double DefaultLineWidthMms = 0.1;
-		private const string DefaultFontFamily = "Txt";
+		internal const double DefaultLineWidthMms = 0.1;
+		internal const string DefaultFontFamily = "Txt";
 
 		[Import]
 		private IMeasurementUnitsService measurementUnitsService;

@@ -95,8 +95,8 @@ namespace Melnotro.Designer.PcbDrawing.Contracts.Teigha4
 			if (silent)
 			{
 				importSettings = new DxfImportSettings() {
-					DefaultLineWidth = measurementUnitsService.MmsToPoints(0.1),
-					FontFamily = "Txt",
+					DefaultLineWidth = measurementUnitsService.MmsToPoints(AskDxfImportSettingsUI.DefaultLineWidthMms),
+					FontFamily = AskDxfImportSettingsUI.DefaultFontFamily,
 					PointsPerUnit = measurementUnitsService.MmsToPoints(1)
 				};
 				return true;

@@ -14,12 +14,11 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Svg
         public static StringBuilder PathArc(this StringBuilder path, double radius, bool largeArc, bool sweep, Point end)
         {
             string radiusString = radius.ToSvgString();
-            string ellipseRadiusString = radiusString;
 
             string endX = end.X.ToSvgString();
             string endY = end.Y.ToSvgString();
 
-            path.Append($"A{radiusString} {ellipseRadiusString} 0 {(largeArc ? '1' : '0')} {(sweep ? '1' : '0')} {endX} {endY} ");
+            path.Append($"A{radiusString} {radiusString} 0 {(largeArc ? '1' : '0')} {(sweep ? '1' : '0')} {endX} {endY} ");
             return path;
         }
 

@@ -15,8 +15,7 @@ namespace Melnotro.Designer.PcbDrawing.Importers.Implementation.Svg.Optimizing
 
 				Perform(child);
 
-				SvgGroup group;
-				if ((group = child as SvgGroup) == null)
+				if (!(child is SvgGroup group))
 				{
 					continue;
 				}
